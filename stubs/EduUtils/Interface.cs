@@ -71,13 +71,14 @@ namespace EduUtils.Interface
 
 namespace EduUtils.Interface.Navigation
 {
-    /// <summary>Loads a scene on the next frame; isLoading is true until then.</summary>
+    /// <summary>Loads a scene on the next frame; isLoading is true until then. Each call starts a
+    /// load of its own.</summary>
     public class Navigator : MonoBehaviour
     {
         static Navigator instance;
         public bool isLoading;
         public string previouseScene;
-        string nextScene;
+        readonly Queue<string> nextScenes = new Queue<string>();
         int requestFrame;
 
         public static Navigator getInstance()
@@ -94,7 +95,7 @@ namespace EduUtils.Interface.Navigation
         public void LoadLevel(string sceneName)
         {
             previouseScene = SceneManager.GetActiveScene().name;
-            nextScene = sceneName;
+            nextScenes.Enqueue(sceneName);
             requestFrame = Time.frameCount;
             isLoading = true;
         }
@@ -103,7 +104,7 @@ namespace EduUtils.Interface.Navigation
         {
             if (!isLoading || Time.frameCount <= requestFrame) return;
             isLoading = false;
-            SceneManager.LoadScene(nextScene);
+            while (nextScenes.Count > 0) SceneManager.LoadScene(nextScenes.Dequeue());
         }
     }
 }
