@@ -13,7 +13,7 @@ namespace UnityEngine
     public static class JsonUtility
     {
         public static string ToJson(object obj, bool prettyPrint = false)
-            => Write(obj, obj.GetType()).ToJsonString(new JsonSerializerOptions { WriteIndented = prettyPrint });
+            => Write(obj, obj.GetType()).ToJsonString(new JsonSerializerOptions { WriteIndented = prettyPrint, TypeInfoResolver = new System.Text.Json.Serialization.Metadata.DefaultJsonTypeInfoResolver() });
 
         public static T FromJson<T>(string json) => (T)Read(JsonNode.Parse(json), typeof(T));
 
