@@ -58,6 +58,7 @@ public class DrawManager : MonoBehaviour
     {
         string path = $"GameJSONData/Page{_pageNumber}";
         TextAsset jsonFile = Resources.Load<TextAsset>(path);
+        jsonDefs = null;
 
         if(jsonFile != null)
         {
