@@ -18,7 +18,7 @@ namespace UnityEngine
         public static T FromJson<T>(string json) => (T)Read(JsonNode.Parse(json), typeof(T));
 
         static IEnumerable<FieldInfo> Fields(Type type) => type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-            .Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized);
+            .Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)));
 
         static JsonNode Write(object value, Type type)
         {
