@@ -138,8 +138,9 @@ public class SelectGoodItemsGenericGame : StarsMainGameScript<uint> {
 				goodFXSoundClip.Play ();
 				// Child index 1 of the inner sequence is the item's "selected" look.
 				target.CurrentChild.GetComponent<ObjectSequence> ().setCurrentChildIndex (1);
-				// Removing the item shrinks goodItems; the game ends once it is empty.
-				goodItems.Remove(target);
+				// Removing the item's index shrinks goodItemIndexes, also when random slots moved the
+				// good items to other slots; the game ends once it is empty.
+				goodItemIndexes.Remove(target.CurrentChildIndex);
 
 				RegisterAnswer(target.CurrentChildIndex, true);
 
@@ -165,7 +166,7 @@ public class SelectGoodItemsGenericGame : StarsMainGameScript<uint> {
 
 	private void GoodFX_ParticleSystemDone (ParticleSystemEvent target) {
 
-		if (goodItems.Count == 0) {
+		if (goodItemIndexes.Count == 0) {
 			Debug.Log ("END GAME!");
 
 			die();
