@@ -41,11 +41,29 @@ public class ChooseGamesTests : EngineTest
         return s;
     }
 
+    /// <summary>A round's start: notes the item shown and, given a relisten button, checks it.</summary>
+    uint Round(ObjectSequence items, GameObject relisten = null)
+    {
+        seen.Add(items.CurrentChildIndex);
+        if (relisten != null) Relisten(relisten, voices[items.CurrentChildIndex]);
+        return items.CurrentChildIndex;
+    }
+
     void Wrong(Component c)
     {
         Host.Click(c.gameObject);
         Host.Click(c.gameObject);
         Assert.True(Playing(bad));
+    }
+
+    /// <summary>Right answers, each turning to the given child.</summary>
+    static void Right(IEnumerable<ObjectSequence> answers, uint child)
+    {
+        foreach (ObjectSequence a in answers)
+        {
+            Host.Click(a.gameObject);
+            Assert.Equal(child, a.CurrentChildIndex);
+        }
     }
 
     /// <summary>Plays the voice, and a second press while it plays does not start it again.</summary>
@@ -86,7 +104,7 @@ public class ChooseGamesTests : EngineTest
         });
         for (int r = 0; r < 2; r++)
         {
-            seen.Add(items.CurrentChildIndex);
+            Round(items);
             ObjectSequence good = images.Single(i => i.CurrentChild.name == "corect");
             if (r == 0) Wrong(images.First(i => i != good));
             Host.Click(good.gameObject);
@@ -116,7 +134,7 @@ public class ChooseGamesTests : EngineTest
         Vector3 below = new Vector3(0, .1f);
         for (int r = 0; r < 2; r++)
         {
-            seen.Add(items.CurrentChildIndex);
+            Round(items);
             Assert.All(words, w => Assert.Equal(-2f, w.transform.position.y));
             ObjectSequence w1 = words.Single(w => w.CurrentChild.name == "1corect"), w2 = words.Single(w => w.CurrentChild.name == "2corect");
             Assert.False(gaps[1].gameObject.activeSelf);
@@ -157,9 +175,7 @@ public class ChooseGamesTests : EngineTest
         });
         for (int r = 0; r < 2; r++)
         {
-            uint i = pictures.CurrentChildIndex;
-            seen.Add(i);
-            Relisten(relisten, voices[i]);
+            Round(pictures, relisten);
             Transform pic = pictures.CurrentChild.transform;
             if (r == 0) Wrong(pic.GetChild(1));
             foreach (Transform box in pic.Cast<Transform>().Skip(2))
@@ -193,14 +209,10 @@ public class ChooseGamesTests : EngineTest
         });
         for (int r = 0; r < 2; r++)
         {
-            seen.Add(items.CurrentChildIndex);
+            Round(items);
             ObjectSequence[] letters = items.CurrentChild.GetComponentsInChildren<ObjectSequence>();
             if (r == 0) Wrong(letters[1]);
-            foreach (ObjectSequence l in new[] { letters[0], letters[2] })
-            {
-                Host.Click(l.gameObject);
-                Assert.Equal(1u, l.CurrentChildIndex);
-            }
+            Right(new[] { letters[0], letters[2] }, 1);
             Host.Run(.6f);
         }
         Ends(random, 4, 2);
@@ -229,21 +241,14 @@ public class ChooseGamesTests : EngineTest
         });
         for (int r = 0; r < 2; r++)
         {
-            uint i = pictures.CurrentChildIndex;
-            seen.Add(i);
-            Relisten(relisten, voices[i]);
+            Round(pictures, relisten);
             ObjectSequence[] circles = pictures.CurrentChild.GetComponent<ColoredCircles>().circles;
             Assert.False(letter.activeSelf);
             if (r == 0) Wrong(circles[0]);
-            foreach (ObjectSequence c in circles.Skip(1)) Host.Click(c.gameObject);
+            Right(circles.Skip(1), 1);
             Host.Run(.6f);
             Assert.True(letter.activeSelf && !circles[0].gameObject.activeSelf);
-            Assert.Equal(1u, circles[1].CurrentChildIndex);
-            foreach (ObjectSequence c in circles.Skip(2))
-            {
-                Host.Click(c.gameObject);
-                Assert.Equal(2u, c.CurrentChildIndex);
-            }
+            Right(circles.Skip(2), 2);
             Host.Run(.6f);
         }
         Ends(random, 10, 2);
@@ -269,9 +274,7 @@ public class ChooseGamesTests : EngineTest
         });
         for (int r = 0; r < 3; r++)
         {
-            uint i = words.CurrentChildIndex;
-            seen.Add(i);
-            Relisten(relisten, voices[i]);
+            uint i = Round(words, relisten);
             if (r == 0) Wrong(buttons[(i + 1) % 3].transform);
             Host.Click(buttons[i]);
             Host.Run(.6f);
