@@ -93,6 +93,9 @@ namespace EduUtils.Sound
         /// <summary>For the host: whether a sound of this clip is playing.</summary>
         public bool IsPlaying(AudioClip clip) => sounds.Any(s => s.clip == clip && s.playing);
 
+        /// <summary>For the host: whether a sound of a clip with this name (a loaded asset's file name) is playing.</summary>
+        public bool IsPlaying(string clipName) => sounds.Any(s => s.clip.name == clipName && s.playing);
+
         public void StopAll()
         {
             foreach (SoundClip sound in sounds) sound.playing = false;
