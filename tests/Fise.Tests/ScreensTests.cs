@@ -124,6 +124,7 @@ public class ScreensTests : EngineTest, IDisposable
         Quiz quiz = null;
         Outro outro = null;
         AudioClip ding = Clip("ding", 0.3f);
+        // Open loads each scene once; the Outro's build stays for die() to show it again.
         Open("Outro", () =>
         {
             outro = Go("outro").AddComponent<Outro>();
