@@ -167,10 +167,8 @@ public class ObjectColorMatch : StarsMainGameScript<string> {
                         return;
                     }
                     
-                    // Wrong pairs keep piling up here until a good match clears the list, but only
-                    // the first two entries are compared.
-                    _selectedMatches.Add(_selectedBottomBox);
-                    _selectedMatches.Add(_selectedTopBox);
+                    // The list holds only the latest wrong pair, so that pair is what is compared.
+                    _selectedMatches = new List<object>(currentMatch);
 
                     Debug.Log("Bad!");
                     RegisterAnswer(_selectedTopBox.CurrentChild.name, false);
