@@ -64,11 +64,11 @@ namespace UnityEngine
 
     public class CompositeCollider2D : Collider2D
     {
-        public enum GeometryType { Outlines, Polygons }
+        public enum GeometryType { Polygons }
         public GeometryType geometryType { get; set; }
     }
 
-    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
+    public enum RigidbodyType2D { Kinematic, Static }
 
     public class Rigidbody2D : Component
     {
