@@ -131,6 +131,15 @@ public class DrawRectController : MonoBehaviour
         {
             _initialMousePosition.y = Y_MIN;
         }
+        else if(_initialMousePosition.y > Y_MAX)
+        {
+            _initialMousePosition.y = Y_MAX;
+        }
+
+        if(_currentMousePosition.y < Y_MIN)
+        {
+            _currentMousePosition.y = Y_MIN;
+        }
         else if(_currentMousePosition.y >= Y_MAX)
         {
             _currentMousePosition.y = Y_MAX;

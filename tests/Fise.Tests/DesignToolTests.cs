@@ -92,9 +92,11 @@ public class DesignToolTests : EngineTest, IDisposable
         Assert.False(a);
         Assert.Single(Areas());
 
+        // A drag released below the spread stops at its bottom edge.
+        Assert.Equal("(x:3.60, y:-1.25, width:7.20, height:6.50)", Draw(1, 2, 2, -6).drawRect.ToString());
         Assert.False(Draw(1, 1, 1.5f, 3));
         Assert.False(Draw(-10, 0, -8, 2));
-        Assert.Single(Areas());
+        Assert.Equal(2, Areas().Length);
     }
 
     [Fact]
