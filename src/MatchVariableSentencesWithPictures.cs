@@ -273,9 +273,6 @@ public class MatchVariableSentencesWithPictures : StarsMainGameScript<GameObject
         }
         else
         {
-            // This RegisterQuestion comes in addition to the one in DoAsk, so each non-final item
-            // is registered twice.
-            RegisterQuestion();
             ParticleSystemCleaner currentGoodFx = Instantiate(goodFX, target.transform.position, Quaternion.identity);
             currentGoodFx.ParticleSystemDone += GoodFX_ParticleSystemDone;
         }
@@ -313,7 +310,6 @@ public class MatchVariableSentencesWithPictures : StarsMainGameScript<GameObject
         }
         else
         {
-            RegisterQuestion();
             ParticleSystemCleaner currentGoodFx = Instantiate(goodFX, target.transform.position, Quaternion.identity);
             currentGoodFx.ParticleSystemDone += GoodFX_ParticleSystemDone;
         }

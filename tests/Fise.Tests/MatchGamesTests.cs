@@ -213,6 +213,7 @@ public class MatchGamesTests : EngineTest
         Assert.Empty(Lines());
         Tap(s[1], img[1]);
         Ends(2, 1);
+        Assert.Equal(2, StarsScoreHelper.lastQuestions);
     }
 
     [Fact]
