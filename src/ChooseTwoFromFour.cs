@@ -41,7 +41,7 @@ public class ChooseTwoFromFour : StarsMainGameScript<ObjectSequence>
     /// Start positions of the word objects, saved once so each round can put back the words that
     /// were moved into gaps.
     /// </summary>
-    private Vector3[] wordOriginalPositiomns;
+    private Vector3[] wordOriginalPositions;
     private WordsOrder wordsOrder;
     
     private SoundManager sManager;
@@ -59,10 +59,10 @@ public class ChooseTwoFromFour : StarsMainGameScript<ObjectSequence>
         rndSentence = new Randomizer(itemSequence.children, true);
         // Starts at -1 so the first increment in sequential mode lands on sentence 0.
         currentSentenceIndex = -1;
-        wordOriginalPositiomns = new Vector3[words.Length];
+        wordOriginalPositions = new Vector3[words.Length];
         for (int i = 0; i < words.Length; i++)
         {
-            wordOriginalPositiomns[i] = words[i].transform.position;
+            wordOriginalPositions[i] = words[i].transform.position;
             // Each word gets its own click listener; a correctly placed word is unsubscribed, so
             // NextRound must subscribe it again.
             words[i].gameObject.AddComponent<SequenceMouseEvent>().MouseEvent += ImageClicked;            
@@ -75,9 +75,9 @@ public class ChooseTwoFromFour : StarsMainGameScript<ObjectSequence>
         RegisterQuestion();
         for (int i = 0; i < words.Length; i++)
         {
-            if (words[i].transform.position != wordOriginalPositiomns[i])
+            if (words[i].transform.position != wordOriginalPositions[i])
             {
-                words[i].transform.position = wordOriginalPositiomns[i];
+                words[i].transform.position = wordOriginalPositions[i];
             }
         }
         if (randomizeItems)

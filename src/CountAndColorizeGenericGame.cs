@@ -49,7 +49,7 @@ public class CountAndColorizeGenericGame : StarsMainGameScript<ObjectSequence> {
 
     private ObjectSequence[] circles;
     private int numberOfGoodCircles;
-    private int numebrOfRedCircles;
+    private int numberOfRedCircles;
     private List<ObjectSequence> greyCircles;
     private List<ObjectSequence> alreadyGoodClicked;
 
@@ -107,7 +107,7 @@ public class CountAndColorizeGenericGame : StarsMainGameScript<ObjectSequence> {
         numberOfGoodCircles = System.Array.FindAll(circles, delegate(ObjectSequence circle) {
             return circle.name.ToLower() == "b" || circle.name.ToLower() == "r";
         }).Length;
-        numebrOfRedCircles = System.Array.FindAll(circles, delegate(ObjectSequence circle) { return circle.name.ToLower() == "r"; })
+        numberOfRedCircles = System.Array.FindAll(circles, delegate(ObjectSequence circle) { return circle.name.ToLower() == "r"; })
             .Length;
         foreach (ObjectSequence circle in circles) {
             // Grey circles get handlers too; clicking one counts as a wrong answer.
@@ -139,11 +139,11 @@ public class CountAndColorizeGenericGame : StarsMainGameScript<ObjectSequence> {
                 if (firstPhase == true) {
                     numberOfGoodCircles--;
                 } else {
-                    numebrOfRedCircles--;
+                    numberOfRedCircles--;
                 }
                 // Phase one ends when every "b" and "r" is counted; phase two when every "r" is
                 // coloured. A picture with no "r" circles still waits for a click in phase two.
-                if ((firstPhase == true ? numberOfGoodCircles : numebrOfRedCircles) <= 0) {
+                if ((firstPhase == true ? numberOfGoodCircles : numberOfRedCircles) <= 0) {
                     canClick = false;
                     GameObject obj = Instantiate(goodFX, silabeObjectSequence.CurrentChild.transform.position, Quaternion.identity)
                         .gameObject;

@@ -36,7 +36,7 @@ public class TwoFromFourWithLines : StarsMainGameScript<ObjectSequence>
 
     private int currentCadruIndex;
 
-    private Vector3[] wordOriginalPositiomns;
+    private Vector3[] wordOriginalPositions;
     private WordsOrder wordsOrder;
 
     /// <summary>
@@ -53,7 +53,7 @@ public class TwoFromFourWithLines : StarsMainGameScript<ObjectSequence>
     /// <summary>
     /// Finished lines, destroyed when the round ends.
     /// </summary>
-    private List<LineRenderer> LinerRenderersToDelete;
+    private List<LineRenderer> lineRenderersToDelete;
     
     private SoundManager sManager;
     private SoundClip goodFXSoundClip, badFXSoundClip;
@@ -77,10 +77,10 @@ public class TwoFromFourWithLines : StarsMainGameScript<ObjectSequence>
             }
         }
         
-        wordOriginalPositiomns = new Vector3[words.Length];
+        wordOriginalPositions = new Vector3[words.Length];
         for (int i = 0; i < words.Length; i++)
         {
-            wordOriginalPositiomns[i] = words[i].transform.position;
+            wordOriginalPositions[i] = words[i].transform.position;
             words[i].gameObject.AddComponent<SequenceMouseEvent>().MouseEvent += WordClicked;
         }
         DoAsk();
@@ -91,12 +91,12 @@ public class TwoFromFourWithLines : StarsMainGameScript<ObjectSequence>
         RegisterQuestion();
         // Both lists are rebuilt each round, so matched items become clickable again.
         disabledWords = new List<ObjectSequence>();
-        LinerRenderersToDelete = new List<LineRenderer>();
+        lineRenderersToDelete = new List<LineRenderer>();
         for (int i = 0; i < words.Length; i++)
         {
-            if (words[i].transform.position != wordOriginalPositiomns[i])
+            if (words[i].transform.position != wordOriginalPositions[i])
             {
-                words[i].transform.position = wordOriginalPositiomns[i];
+                words[i].transform.position = wordOriginalPositions[i];
             }
         }
         if (randomizeItems)
@@ -296,7 +296,7 @@ public class TwoFromFourWithLines : StarsMainGameScript<ObjectSequence>
         Vector3 finalStartPosition = otherTarget.transform.GetChild(1).position;
         Vector3 finalEndPosition = target.transform.GetChild(1).position;
         finalLineRenderer = InitializeLineRenderer(finalStartPosition, finalEndPosition);
-        LinerRenderersToDelete.Add(finalLineRenderer);
+        lineRenderersToDelete.Add(finalLineRenderer);
 
         DestroyLineRenderer(lineRenderer);
 
@@ -406,7 +406,7 @@ public class TwoFromFourWithLines : StarsMainGameScript<ObjectSequence>
     /// </summary>
     private void GoodEffectDone(ParticleSystemEvent target)
     {
-        foreach (LineRenderer i in LinerRenderersToDelete)
+        foreach (LineRenderer i in lineRenderersToDelete)
         {
             Destroy(i.gameObject);
         }
