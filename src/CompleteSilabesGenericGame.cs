@@ -103,10 +103,10 @@ public class CompleteSilabesGenericGame : StarsMainGameScript<string>
 
     void DoSquareBlinking(int letterIndex)
     {
-        BlinkingSquareController bscn = letters[currentItemIndex][letterIndex].GetComponent<BlinkingSquareController>();
+        BlinkingSquareController squareController = letters[currentItemIndex][letterIndex].GetComponent<BlinkingSquareController>();
 
         // The right square is already blinking; restarting would break its rhythm.
-        if (bscn.blinkingSquare == blinkingSquare) return;
+        if (squareController.blinkingSquare == blinkingSquare) return;
 
 
         if (doSquareBlink != null)
@@ -116,8 +116,8 @@ public class CompleteSilabesGenericGame : StarsMainGameScript<string>
             // The stopped square is left visible, whichever phase the blink stopped in.
             blinkingSquare.SetActive(true);
         }
-        blinkingSquare = bscn.blinkingSquare;
-        doSquareBlink = DoSquareBlink(bscn.blinkingSquare);
+        blinkingSquare = squareController.blinkingSquare;
+        doSquareBlink = DoSquareBlink(squareController.blinkingSquare);
         StartCoroutine(doSquareBlink);
     }
 

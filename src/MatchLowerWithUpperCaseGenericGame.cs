@@ -84,9 +84,9 @@ public class MatchLowerWithUpperCaseGenericGame : StarsMainGameScript<ObjectSequ
             else
             {
                 // Names need at least three '_'-separated parts, or indexing [2] throws.
-                string ST1 = selectedWord.CurrentChild.name.Split('_')[2].ToLower();
-                string ST2 = target.CurrentChild.name.Split('_')[2].ToLower();
-                if (ST1 == ST2)
+                string selectedName = selectedWord.CurrentChild.name.Split('_')[2].ToLower();
+                string targetName = target.CurrentChild.name.Split('_')[2].ToLower();
+                if (selectedName == targetName)
                 {
                     // Both matched words stop taking taps, so they cannot be paired again.
                     target.gameObject.GetComponent<SequenceMouseEvent>().MouseEvent -= WordClicked;

@@ -30,7 +30,7 @@ public class MatchVariableSentencesWithPictures : StarsMainGameScript<GameObject
     bool canClick = false;
 
     GameObject sentenceSelected;
-    ObjectSequence wordSelected;
+    ObjectSequence imageSelected;
 
     LineRenderer lineRenderer;
 
@@ -98,7 +98,7 @@ public class MatchVariableSentencesWithPictures : StarsMainGameScript<GameObject
     {
         if (type == MouseEventType.MouseDown && canClick == true)
         {
-            if (wordSelected == null)
+            if (imageSelected == null)
             {
                 
                 if (sentenceSelected == null)
@@ -144,12 +144,12 @@ public class MatchVariableSentencesWithPictures : StarsMainGameScript<GameObject
             else
             {
                 //Raspunsul corect
-                if (System.Array.IndexOf(images, wordSelected) == goodImageIndex)
+                if (System.Array.IndexOf(images, imageSelected) == goodImageIndex)
                 {
                     // The matched sentence is unsubscribed so it cannot be picked again during the
                     // game.
                     target.GetComponent<MouseEventSystem>().MouseEvent -= SentenceClicked;
-                    DoGoodSentenceAnswer(target,wordSelected);
+                    DoGoodSentenceAnswer(target,imageSelected);
                 }
                 else
                 {
@@ -173,9 +173,9 @@ public class MatchVariableSentencesWithPictures : StarsMainGameScript<GameObject
             if (sentenceSelected == null)
             {
 
-                if (wordSelected == null)
+                if (imageSelected == null)
                 {
-                    wordSelected = target;
+                    imageSelected = target;
                     // The highlight sits on child 0 of the image's shown child.
                     target.CurrentChild.transform.GetChild(0).gameObject.SetActive(true);
                     DestroyLineRenderer(lineRenderer);
@@ -187,17 +187,17 @@ public class MatchVariableSentencesWithPictures : StarsMainGameScript<GameObject
                 else
                 {
                     //Dupa ce am ales o imagine
-                    // Click pe acelas wordSelected
-                    if (wordSelected == target)
+                    // Click pe acelas imageSelected
+                    if (imageSelected == target)
                     {
                         DestroyLineRenderer(lineRenderer);
                         target.CurrentChild.transform.GetChild(0).gameObject.SetActive(false);
-                        wordSelected = null;
+                        imageSelected = null;
                     }
                     else
                     {
-                        wordSelected.CurrentChild.transform.GetChild(0).gameObject.SetActive(false);
-                        wordSelected = target;
+                        imageSelected.CurrentChild.transform.GetChild(0).gameObject.SetActive(false);
+                        imageSelected = target;
                         target.CurrentChild.transform.GetChild(0).gameObject.SetActive(true);
 
 
@@ -263,7 +263,7 @@ public class MatchVariableSentencesWithPictures : StarsMainGameScript<GameObject
         DestroyLineRenderer(lineRenderer);
 
         sentenceSelected = null;
-        wordSelected = null;
+        imageSelected = null;
         
         // The last sentence ends the game after the effect and asks no new question.
         if (currentSentenceIndex >= sentenceSequence.children.Length - 1)
@@ -300,7 +300,7 @@ public class MatchVariableSentencesWithPictures : StarsMainGameScript<GameObject
         DestroyLineRenderer(lineRenderer);
 
         sentenceSelected = null;
-        wordSelected = null;
+        imageSelected = null;
 
         // Same ending rule as in DoGoodSentenceAnswer.
         if (currentSentenceIndex >= sentenceSequence.children.Length - 1)

@@ -406,9 +406,9 @@ public class TwoFromFourWithLines : StarsMainGameScript<ObjectSequence>
     /// </summary>
     private void GoodEffectDone(ParticleSystemEvent target)
     {
-        foreach (LineRenderer i in lineRenderersToDelete)
+        foreach (LineRenderer line in lineRenderersToDelete)
         {
-            Destroy(i.gameObject);
+            Destroy(line.gameObject);
         }
         DoAsk();
     }
