@@ -111,9 +111,8 @@ public class ClickSilabesGenericGame : StarsMainGameScript<GameObject> {
                 // for the effect to finish.
                 if (numberOfGoodBoxes <= 0) {
                     canClick = false;
-                    GameObject obj = Instantiate(goodFX, silabeObjectSequence.CurrentChild.transform.position, Quaternion.identity)
-                        .gameObject;
-                    obj.GetComponent<ParticleSystemCleaner>().ParticleSystemDone += GoodFX_ParticleSystemDone;
+                    ParticleSystemCleaner cleaner = Instantiate(goodFX, silabeObjectSequence.CurrentChild.transform.position, Quaternion.identity);
+                    cleaner.ParticleSystemDone += GoodFX_ParticleSystemDone;
                     return;
                 }
                 RegisterQuestion();

@@ -145,9 +145,8 @@ public class CountAndColorizeGenericGame : StarsMainGameScript<ObjectSequence> {
                 // coloured. A picture with no "r" circles still waits for a click in phase two.
                 if ((firstPhase == true ? numberOfGoodCircles : numberOfRedCircles) <= 0) {
                     canClick = false;
-                    GameObject obj = Instantiate(goodFX, silabeObjectSequence.CurrentChild.transform.position, Quaternion.identity)
-                        .gameObject;
-                    obj.GetComponent<ParticleSystemCleaner>().ParticleSystemDone += EndPhase_ParticleSystemDone;
+                    ParticleSystemCleaner cleaner = Instantiate(goodFX, silabeObjectSequence.CurrentChild.transform.position, Quaternion.identity);
+                    cleaner.ParticleSystemDone += EndPhase_ParticleSystemDone;
                     return;
                 }
                 RegisterQuestion();

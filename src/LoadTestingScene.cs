@@ -10,9 +10,9 @@ public class LoadTestingScene : MonoBehaviour
         // The TextMesh label is the name of the scene to open.
         sceneName = gameObject.GetComponent<TextMesh>().text;
         // The last chosen exercise is marked red.
-        if (sceneName == (LoadHelper.selectedGameName))
+        if (sceneName == LoadHelper.selectedGameName)
         {
-            (transform.GetChild(0)).gameObject.GetComponent<SpriteRenderer>().color = Color.red;
+            transform.GetChild(0).gameObject.GetComponent<SpriteRenderer>().color = Color.red;
         }
     }
 

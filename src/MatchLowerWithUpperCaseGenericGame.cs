@@ -109,7 +109,7 @@ public class MatchLowerWithUpperCaseGenericGame : StarsMainGameScript<ObjectSequ
                     }
                     else
                     {
-                        ParticleSystemCleaner cleaner = Instantiate(goodFX, target.transform.position, Quaternion.identity);
+                        Instantiate(goodFX, target.transform.position, Quaternion.identity);
                     }
                 }
                 else

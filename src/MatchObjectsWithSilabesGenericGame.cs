@@ -242,9 +242,7 @@ public class MatchObjectsWithSilabesGenericGame : StarsMainGameScript<string>
 
         // The finished link becomes its own LineRenderer parented to the set; it is not kept in a
         // field, so it stays drawn until the set is hidden.
-        LineRenderer newLR = null;
-        Vector3 endPosition = otherTarget.transform.position;
-        newLR = InitializeLineRenderer(endPosition, target.transform.position, newLR);
+        InitializeLineRenderer(otherTarget.transform.position, target.transform.position, null);
 
         // The pointer-following line is removed only after the fixed link has been created.
         DestroyLineRenderer();
@@ -267,7 +265,7 @@ public class MatchObjectsWithSilabesGenericGame : StarsMainGameScript<string>
         {
             // Each remaining link is recorded as a new question.
             RegisterQuestion();
-            ParticleSystemCleaner cleaner = Instantiate(goodFX, target.transform.position, Quaternion.identity);
+            Instantiate(goodFX, target.transform.position, Quaternion.identity);
         }
     }
 

@@ -291,7 +291,7 @@ public class MatchSentenceWithWordGenericGame : StarsMainGameScript<GameObject> 
 		otherTarget.transform.GetChild(0).gameObject.SetActive(false);
 
 		// create a line to show correct answer
-		LineRenderer _lineRendererGood = null;
+		LineRenderer _lineRendererGood;
 		Vector3 _leftSidePos = otherTarget.transform.GetChild(1).position;
 		Vector3 _rightSidePos = target.transform.GetChild(1).position;
 		// Stored only in a local, so this line stays in the scene; DestroyLineRenderer only ever
@@ -326,7 +326,7 @@ public class MatchSentenceWithWordGenericGame : StarsMainGameScript<GameObject> 
 			RegisterQuestion();
 
 			// create the good fx
-			ParticleSystemCleaner _goodFXClone = Instantiate (goodFX, target.transform.position, Quaternion.identity);
+			Instantiate (goodFX, target.transform.position, Quaternion.identity);
 
 		}
 

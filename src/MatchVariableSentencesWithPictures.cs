@@ -251,7 +251,6 @@ public class MatchVariableSentencesWithPictures : StarsMainGameScript<GameObject
         target.transform.GetChild(0).gameObject.SetActive(false);
         otherTarget.CurrentChild.transform.GetChild(0).gameObject.SetActive(false);
 
-        permanentLineRenderer = null;
         // This fixed line starts from the image's child 1, not from the last child used while
         // linking.
         Vector3 secondPosition = otherTarget.transform.GetChild(1).position;
@@ -290,7 +289,6 @@ public class MatchVariableSentencesWithPictures : StarsMainGameScript<GameObject
         target.CurrentChild.transform.GetChild(0).gameObject.SetActive(false);
         otherTarget.transform.GetChild(0).gameObject.SetActive(false);
 
-        permanentLineRenderer = null;
         Vector3 firstPosition = otherTarget.transform.GetChild(1).position;
         Vector3 secondPosition = target.transform.GetChild(1).position;
 

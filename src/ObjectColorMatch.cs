@@ -129,11 +129,10 @@ public class ObjectColorMatch : StarsMainGameScript<string> {
                         _selectedBottomBox.transform.GetChild(2).gameObject.SetActive(false);
                     }
 
-                    GameObject starsFXObj = Instantiate(starsFX, _selectedTopBox.transform.position, Quaternion.identity)
-                        .gameObject;
+                    ParticleSystemCleaner topStarsFX = Instantiate(starsFX, _selectedTopBox.transform.position, Quaternion.identity);
                     // Only the top effect reports completion, so the end check and the click
                     // unlock run once per match, not twice.
-                    starsFXObj.GetComponent<ParticleSystemCleaner>().ParticleSystemDone += ObjectColorMatch_ParticleSystemDone;
+                    topStarsFX.ParticleSystemDone += ObjectColorMatch_ParticleSystemDone;
 
                     Instantiate(starsFX, _selectedBottomBox.transform.position, Quaternion.identity);
 

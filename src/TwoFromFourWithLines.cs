@@ -291,11 +291,10 @@ public class TwoFromFourWithLines : StarsMainGameScript<ObjectSequence>
         }
         
         // draw final line
-        LineRenderer finalLineRenderer = null;
         // The finished line joins the second child of each object, not their centres.
         Vector3 finalStartPosition = otherTarget.transform.GetChild(1).position;
         Vector3 finalEndPosition = target.transform.GetChild(1).position;
-        finalLineRenderer = InitializeLineRenderer(finalStartPosition, finalEndPosition);
+        LineRenderer finalLineRenderer = InitializeLineRenderer(finalStartPosition, finalEndPosition);
         lineRenderersToDelete.Add(finalLineRenderer);
 
         DestroyLineRenderer(lineRenderer);
