@@ -85,7 +85,7 @@ public class Outro : MonoBehaviour
             // lights all three.
             if (i < activeIndex)
             {
-                starSequence[i].setCurrentChildIndex(1);
+                starSequence[i].setCurrentChildIndex(STAR_INDEX);
                 StartCoroutine(SoundManager.getInstance().PlayWithDelay(starFXSoundClip, delay));
                 // The particle burst waits for the same delay so it lines up with that star's
                 // scale-in.
